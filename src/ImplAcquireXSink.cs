@@ -1,0 +1,9 @@
+namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
+{
+    /// <summary>
+    /// This class has no members.
+    /// </summary>
+    public class ImplAcquireXSink
+    {
+    }
+}

@@ -54,7 +54,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         private int OperationParser(string operationString)
         {
             string[] splitChar = { "+" };
-            string[] nameParts = operationString.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
+            string[] nameParts = operationString.Split(splitChar, StringSplitOptions.None);
             string idString = string.Empty;
             if (nameParts.Length >= 2)
             {

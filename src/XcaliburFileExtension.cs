@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using BrimerelFisher.Xcalibur.AcquireX.Contracts.Services.Acquisition;
 using BrimerelFisher.Xcalibur.AcquireX.Parts;
 using BrimerelFisher.Xcalibur.Service.Contract;
-using BrimerelFisher.Xcalibur.Service.Contract.Generic;
 
 /// <summary>
 /// Both extensions include the leading dot, so they append directly to a base name; being const,

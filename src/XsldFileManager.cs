@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.Xcalibur.AcquireX.Contracts.Model;
-using BrimerelFisher.Xcalibur.Common.Models.Experiment;
+using BrimerelFisher.Xcalibur.AcquireX.Contracts.Services.Acquisition;
 using BrimerelFisher.Xcalibur.Service.Contract;
 using BrimerelFisher.Xcalibur.Service.Contract.AcquireX;
 using BrimerelFisher.Xcalibur.Service.Contract.DataModel;

@@ -1,0 +1,7 @@
+namespace Brimerel.Xcalibur.Common.Models.Experiment
+{
+    public class InjectionExtensionData
+    {
+        public string Comment { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrimerelFisher.Xcalibur.Service.Contract.AcquireX
+{
+    public class ActionParameter
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrimerelFisher.Xcalibur.Service.Contract.Constants
+{
+    public enum ExportFormat
+    {
+        CSV
+    }
+}

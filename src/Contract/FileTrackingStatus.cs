@@ -1,0 +1,7 @@
+namespace BrimerelFisher.Xcalibur.Service.Contract
+{
+    public enum FileTrackingStatus
+    {
+        Copied
+    }
+}

@@ -34,14 +34,21 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
         }
 
         /// <summary>
+        /// Loads the shipped templates of the study, as the example's verbs do.
+        /// </summary>
+        private static Tuple<string[], string[]> LoadTemplates(Workspace workspace)
+        {
+            return workspace.FileManager.GetExperimentTemplates("Templates/Experiments", "Templates/Shared", "AcquireX", "*Study.json");
+        }
+
+        /// <summary>
         /// Loads the shipped templates and builds the experiment, returning what the audit trail
         /// recorded on standard error.
         /// </summary>
         private static AcqXExperiment Build(Workspace workspace, AcquireXExperimentType type, string csv, out string audit)
         {
             AcquireXExperiment experiment = workspace.Import(type, csv);
-            string actionDetails = workspace.FileManager.GetExperimentTemplates(
-                "Templates/Experiments", "Templates/Shared", "AcquireX", "*Study.json").Item2.Single();
+            string actionDetails = LoadTemplates(workspace).Item2.Single();
             TextWriter error = Console.Error;
             var captured = new StringWriter();
             Console.SetError(captured);
@@ -71,8 +78,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
         {
             using (var workspace = new Workspace())
             {
-                Tuple<string[], string[]> templates = workspace.FileManager.GetExperimentTemplates(
-                    "Templates/Experiments", "Templates/Shared", "AcquireX", "*Study.json");
+                Tuple<string[], string[]> templates = LoadTemplates(workspace);
 
                 Assert.Equal(new[] { "AgileDataStrategy", "DeepScan", "Ipe" },
                     templates.Item1.Select(x => Newtonsoft.Json.Linq.JObject.Parse(x)["modeInfo"]["name"].ToString()));
@@ -177,8 +183,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
             using (var workspace = new Workspace())
             {
                 AcquireXExperiment experiment = workspace.Import(AcquireXExperimentType.Ipe, Workspace.Ipe);
-                string actionDetails = workspace.FileManager.GetExperimentTemplates(
-                    "Templates/Experiments", "Templates/Shared", "AcquireX", "*Study.json").Item2.Single();
+                string actionDetails = LoadTemplates(workspace).Item2.Single();
 
                 Assert.Null(workspace.FileManager.BuildExperimentForSubmit(experiment, Settings(), "", "", ""));
                 Assert.Null(workspace.FileManager.BuildExperimentForSubmit(experiment, null, "", "", "", actionDetails));

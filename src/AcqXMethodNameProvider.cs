@@ -36,8 +36,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 return filePathAndName;
             }
 
-            // A missing "0" entry leaves this null, and the Split below then throws.
-            string formatString = blockInfos.FirstOrDefault(x => x.Name.Equals("0"))?.Format;
+            // A missing "0" entry falls back to the blank method, as with no format list.
+            string formatString = blockInfos.FirstOrDefault(x => x.Name.Equals("0"))?.Format ?? "{blankmethod}";
             // The "0" format is built even when a type entry later replaces it, so its
             // "{idstring}" tokens still advance the counter.
             string[] blankOperation = OperationParser(formatString);

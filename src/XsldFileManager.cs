@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.Xcalibur.AcquireX.Contracts.Model;
@@ -101,20 +102,19 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
 
         private ModeInfo GetModeInfo(List<ExpandoObject> allModeInfosExpando, string experimentType)
         {
-            // Picks the first stored mode entry with any non-null value whose text contains the
-            // experiment type, compared without regard to case. A type name that is a substring of
-            // another type name can therefore match the wrong mode, depending on list order. If
-            // nothing matches, FirstOrDefault yields null, which serializes to "null".
+            // Picks the first stored mode entry whose name is the experiment type, compared without
+            // regard to case. If nothing matches, FirstOrDefault yields null, which serializes to
+            // "null".
             var serializedAllModeInfos = JsonConvert.SerializeObject(
-                allModeInfosExpando.Where(x => x.Any(y => y.Value != null && y.Value.ToString().IndexOf(experimentType, StringComparison.OrdinalIgnoreCase) >= 0)).FirstOrDefault()
+                allModeInfosExpando.Where(x => x.Any(y => y.Value is JObject mode && string.Equals(mode["name"]?.ToString(), experimentType, StringComparison.OrdinalIgnoreCase))).FirstOrDefault()
                 ).Replace("{\"ModeInfo\":", string.Empty);
             // The serialized entry has the shape {"ModeInfo":{...}}. The Replace call drops the
             // wrapper prefix, and Remove at the last brace drops the wrapper's closing brace,
             // which leaves the inner object. This depends on the wrapper key being exactly
             // "ModeInfo", as written by GetConfiguredConcepts. With the "null" text there is no
-            // brace, so LastIndexOf returns -1 and Remove throws.
+            // brace, so LastIndexOf returns -1 and no mode info is returned.
             var lastIndexModeInfos = serializedAllModeInfos.LastIndexOf("}", StringComparison.Ordinal);
-            return JsonConvert.DeserializeObject<ModeInfo>(serializedAllModeInfos.Remove(lastIndexModeInfos));
+            return lastIndexModeInfos < 0 ? null : JsonConvert.DeserializeObject<ModeInfo>(serializedAllModeInfos.Remove(lastIndexModeInfos));
         }
 
         public AcqXExperiment BuildExperimentForSubmit(
@@ -192,13 +192,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
 
                 if (experiment.Injections.Count > 0)
                 {
-                    // The incoming row range is overwritten so that every row in
-                    // experiment.Injections is prepared. With StartRowNumber = 1 the limit is 0,
-                    // and for 5 injections 5 rows are cloned. The count comes from the source
-                    // injections, not from the built list, and that list leaves out Unknown-type
-                    // rows.
+                    // The incoming row range is overwritten so that every AcquireX row of the
+                    // built list is prepared. With StartRowNumber = 1 the limit is 0, and for 5
+                    // such rows 5 rows are cloned. Unknown-type source rows are not in that list.
                     submissionSettings.StartRowNumber = 1;
-                    submissionSettings.EndRowNumber = experiment.Injections.Count;
+                    submissionSettings.EndRowNumber = xcalServiceExperiment.Injections.Count(x => !x.IsAdhoc);
 
                     var numberOfRowsLimit = Math.Max(0, submissionSettings.StartRowNumber - 1);
                     var numberOfRowsToClone = Math.Min(submissionSettings.EndRowNumber, submissionSettings.EndRowNumber - numberOfRowsLimit);
@@ -209,6 +207,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             catch (Exception ex)
             {
                 _logger?.LogError(ex);
+                return null;
             }
             return xcalServiceExperiment;
         }
@@ -375,8 +374,9 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             {
                 var postActionDetail = allMyActions.GetActionDetail(injection.PostAction);
                 _logger?.LogInformation($"postActionDetail is null: {postActionDetail == null}");
-                // An action name that has no entry in the action details gives null here and
-                // throws. The log line above only records that case.
+                // An action name that has no entry in the action details is taken as an action
+                // without parameters, not in inclusion mode.
+                postActionDetail = postActionDetail ?? new ActionDetail();
                 injection.IsInclusionMode = postActionDetail.IsInclusionMode;
 
                 var parameterNames = acqXActionsProvider.GetAllParameterNames(postActionDetail);
@@ -477,15 +477,16 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                                 SupportedModel = supportedModel
                             };
 
-                            // Send the post sequence command on the last row only, if there is no Sample ID row
-                            if (hasIdSample == false && i == experiment.SequenceGridArray.Count - 1)
-                            {
-                                xcalServiceInjection.PostAction = "PostAcquisitionWaitProcessingAction";
-                            }
-
                             xcalServiceExperiment.Injections.Add(xcalServiceInjection);
                         }
                     }
+                }
+
+                // Send the post sequence command on the last ad hoc row only, if there is no Sample ID row
+                var lastInjection = xcalServiceExperiment.Injections.LastOrDefault();
+                if (hasIdSample == false && lastInjection != null && lastInjection.IsAdhoc)
+                {
+                    lastInjection.PostAction = "PostAcquisitionWaitProcessingAction";
                 }
             }
         }
@@ -804,11 +805,10 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         private MyStudy GetTemplateDataStruct(FileInfo[] templateFiles, string currentStudyName)
         {
             // Note currently each file will have only one current study schema object 
-            var currentCustomStudy = new MyStudy();
+            var currentCustomStudy = new MyStudy { Modes = new List<MyStudyExperimentMode>() };
 
             // The loop stops at the first file whose study name matches exactly. If none matches,
-            // the last file that parsed is returned. With no files, the result is an empty study
-            // whose Modes is null, and the loop over it throws.
+            // the result is an empty study with no modes.
             foreach (var templateFile in templateFiles)
             {
                 using (FileStream fs = new FileStream(templateFile.FullName, FileMode.Open, FileAccess.Read, FileShare.None))
@@ -817,12 +817,13 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                     {
                         try
                         {
-                            currentCustomStudy = JsonConvert.DeserializeObject<MyStudy>(sr.ReadToEnd());
+                            var study = JsonConvert.DeserializeObject<MyStudy>(sr.ReadToEnd());
 
                             // A file that lacks "Name" throws here, and that file is logged and
                             // skipped.
-                            if (currentCustomStudy.Name.Equals(currentStudyName))
+                            if (study.Name.Equals(currentStudyName))
                             {
+                                currentCustomStudy = study;
                                 break;
                             }
 
@@ -858,10 +859,9 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 {
                     var serializedConcept = JsonConvert.SerializeObject(concept);
 
-                    // This is a plain substring test on the serialized JSON, so a mode name can
-                    // match any text in a file. For each mode only the first matching file is
-                    // used, and a file matched by several modes is added once per mode.
-                    if (serializedConcept.ToString().Contains(mode))
+                    // A file belongs to the mode that its modeInfo names. For each mode only the
+                    // first matching file is used.
+                    if (mode.Equals((concept as JToken)?.SelectToken("modeInfo.name")?.ToString()))
                     {
                         gridConfig.Add(serializedConcept.ToString());
 

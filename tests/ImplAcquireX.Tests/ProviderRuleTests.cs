@@ -105,6 +105,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
             Assert.Equal("/exp/Full_01", provider.GetFullPathNameWithoutExtension(1, "/exp", "/m/Full.meth", "/m/Msn.meth", "raw", rules));
             Assert.Equal("/exp/Msn_raw_03_{other}", provider.GetFullPathNameWithoutExtension(3, "/exp", "/m/Full.meth", "/m/Msn.meth", "raw", rules));
             Assert.Equal("/exp/Full", provider.GetFullPathNameWithoutExtension(3, "/exp", "/m/Full.meth", "/m/Msn.meth", "raw", null));
+
+            // Without a "0" entry a type's own format still applies, and other types take the blank method.
+            var typeOnly = rules.GetRange(1, 1);
+            Assert.Equal("/exp/Msn_raw_04_{other}", provider.GetFullPathNameWithoutExtension(3, "/exp", "/m/Full.meth", "/m/Msn.meth", "raw", typeOnly));
+            Assert.Equal("/exp/Full", provider.GetFullPathNameWithoutExtension(1, "/exp", "/m/Full.meth", "/m/Msn.meth", "raw", typeOnly));
         }
 
         [Fact]

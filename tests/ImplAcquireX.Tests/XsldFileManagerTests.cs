@@ -36,19 +36,39 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
         /// <summary>
         /// Loads the shipped templates of the study, as the example's verbs do.
         /// </summary>
-        private static Tuple<string[], string[]> LoadTemplates(Workspace workspace)
+        private static Tuple<string[], string[]> LoadTemplates(Workspace workspace,
+            string experiments = "Templates/Experiments", string shared = "Templates/Shared")
         {
-            return workspace.FileManager.GetExperimentTemplates("Templates/Experiments", "Templates/Shared", "AcquireX", "*Study.json");
+            return workspace.FileManager.GetExperimentTemplates(experiments, shared, "AcquireX", "*Study.json");
+        }
+
+        /// <summary>
+        /// Writes each file into a new folder of the workspace, and returns the folder.
+        /// </summary>
+        private static string WriteFolder(Workspace workspace, string name, params (string File, string Text)[] files)
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(workspace.Root, name)).FullName;
+            foreach (var file in files)
+            {
+                File.WriteAllText(Path.Combine(folder, file.File), file.Text);
+            }
+            return folder;
+        }
+
+        private static string[] TemplateNames(Tuple<string[], string[]> templates)
+        {
+            return templates.Item1.Select(x => Newtonsoft.Json.Linq.JObject.Parse(x)["modeInfo"]["name"].ToString()).ToArray();
         }
 
         /// <summary>
         /// Loads the shipped templates and builds the experiment, returning what the audit trail
         /// recorded on standard error.
         /// </summary>
-        private static AcqXExperiment Build(Workspace workspace, AcquireXExperimentType type, string csv, out string audit)
+        private static AcqXExperiment Build(Workspace workspace, AcquireXExperimentType type, string csv, out string audit,
+            string experiments = "Templates/Experiments", string shared = "Templates/Shared")
         {
             AcquireXExperiment experiment = workspace.Import(type, csv);
-            string actionDetails = LoadTemplates(workspace).Item2.Single();
+            string actionDetails = LoadTemplates(workspace, experiments, shared).Item2.Single();
             TextWriter error = Console.Error;
             var captured = new StringWriter();
             Console.SetError(captured);
@@ -80,8 +100,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
             {
                 Tuple<string[], string[]> templates = LoadTemplates(workspace);
 
-                Assert.Equal(new[] { "AgileDataStrategy", "DeepScan", "Ipe" },
-                    templates.Item1.Select(x => Newtonsoft.Json.Linq.JObject.Parse(x)["modeInfo"]["name"].ToString()));
+                Assert.Equal(new[] { "AgileDataStrategy", "DeepScan", "Ipe" }, TemplateNames(templates));
                 Assert.Contains("\"PostAcquisitionWaitProcessingAction\"", templates.Item2.Single());
             }
         }
@@ -119,6 +138,40 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
                     audit.Split('\n'));
                 Assert.Equal("Msn1", File.ReadAllText(Path.Combine(folder, "Msn1_Sample_02_02.meth")));
                 Assert.Equal("Msn2", File.ReadAllText(Path.Combine(folder, "Msn2_Sample_03_01.meth")));
+            }
+        }
+
+        [Fact]
+        public void BuildPreparesTheRowsPastAnUnknownRowAndAnActionWithoutDetails()
+        {
+            using (var workspace = new Workspace())
+            {
+                string csv = Workspace.Ads.Replace("\n2,Blank_02,", "\n1,Unknown_01,0,False,None,1:A5,2,{m}Full1.meth,\n2,Blank_02,");
+                string shared = WriteFolder(workspace, "Shared", ("ActionDetails.json",
+                    "{\"actionDetails\": {\"ExclusionListAction\": {\"isInclusionMode\": false, \"parameters\": []}}}"));
+
+                AcqXExperiment built = Build(workspace, AcquireXExperimentType.AgileDataStrategy, csv, out _, shared: shared);
+
+                Assert.Equal(6, built.Settings.EndRowNumber);
+                Assert.Equal("ID|2|ID 2|True|CombinedList2.xml|CombinedList3.xml|ApplyMassListAction|InclusionListAction|False|0||-1|False|0|0|Msn2_Sample_03_01.meth|True",
+                    Describe(built.Injections[5]));
+            }
+        }
+
+        [Fact]
+        public void BuildTakesTheModeThatTheTemplateNames()
+        {
+            using (var workspace = new Workspace())
+            {
+                // The AgileDataStrategy template mentions Ipe, and must not be taken for it.
+                string experiments = WriteFolder(workspace, "Experiments",
+                    Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Templates", "Experiments")).Select(x => (Path.GetFileName(x),
+                        File.ReadAllText(x).Replace("\"name\": \"AgileDataStrategy\"", "\"name\": \"AgileDataStrategy\", \"note\": \"Not for Ipe pipelines\""))).ToArray());
+
+                AcqXExperiment built = Build(workspace, AcquireXExperimentType.Ipe, Workspace.Ipe, out _, experiments);
+
+                Assert.Equal(new[] { "AgileDataStrategy", "DeepScan", "Ipe" }, TemplateNames(LoadTemplates(workspace, experiments)));
+                Assert.Equal("ExclusionListAction", built.Injections[0].PostAction);
             }
         }
 
@@ -178,15 +231,17 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX.Tests
         }
 
         [Fact]
-        public void BuildStopsWithoutActionDetailsOrSettings()
+        public void BuildStopsWithoutTemplatesActionDetailsOrSettings()
         {
             using (var workspace = new Workspace())
             {
                 AcquireXExperiment experiment = workspace.Import(AcquireXExperimentType.Ipe, Workspace.Ipe);
+                Assert.Null(workspace.FileManager.BuildExperimentForSubmit(experiment, Settings(), "", "", "", "{}"));
                 string actionDetails = LoadTemplates(workspace).Item2.Single();
 
                 Assert.Null(workspace.FileManager.BuildExperimentForSubmit(experiment, Settings(), "", "", ""));
                 Assert.Null(workspace.FileManager.BuildExperimentForSubmit(experiment, null, "", "", "", actionDetails));
+                Assert.Null(workspace.FileManager.BuildExperimentForSubmit(experiment, new AcquireXSubmissionSettings(), "", "", "", actionDetails));
             }
         }
     }

@@ -79,7 +79,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         /// Values take the form "operation,condition": "GetName,SampleId" with id "Sample 3" gives
         /// "CombinedList3.xml", and "GetNextName,SampleId" gives "CombinedList4.xml".
         /// </summary>
-        private string OperationParser(string idNumber, string operationString)
+        private string OperationParser(string sampleId, string operationString)
         {
             string[] splitChar = { "," };
             string[] nameParts = operationString.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
@@ -121,7 +121,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 {
                     if (idCondition.Equals("SampleId"))
                     {
-                        string value = GetName(idNumber);
+                        string value = GetName(sampleId);
                         return value;
                     }
                 }
@@ -129,7 +129,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 {
                     if (idCondition.Equals("SampleId"))
                     {
-                        return GetNextName(idNumber);
+                        return GetNextName(sampleId);
                     }
                 }
             }
@@ -139,15 +139,15 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
 
         private string GetName(string sampleId = "")
         {
-            int collIDNumber = 1;
+            int listNumber = 1;
             if (!string.IsNullOrWhiteSpace(sampleId))
             {
-                collIDNumber = GetSampleIdCount(sampleId);
+                listNumber = GetSampleIdCount(sampleId);
             }
             
-            string xMLName = string.Format(CombinedListName, collIDNumber);
+            string xmlName = string.Format(CombinedListName, listNumber);
 
-            return xMLName;
+            return xmlName;
         }
 
         /// <summary>
@@ -155,11 +155,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         /// </summary>
         private string GetNextName(string sampleId)
         {
-            int collIDNumber = GetSampleIdCount(sampleId);
+            int listNumber = GetSampleIdCount(sampleId);
 
-            string xMLName = string.Format(CombinedListName, ++collIDNumber);
+            string xmlName = string.Format(CombinedListName, ++listNumber);
 
-            return xMLName;
+            return xmlName;
         }
     }
 }

@@ -24,20 +24,20 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         /// is used unless an entry matches the type.
         /// </summary>
         public string GetFullPathNameWithoutExtension(int sampleType, string filePath, string blankMethod,
-            string ms2Method, string rawFileNameWithoutExtension, List<MethodNameInfo> blockInfos)
+            string ms2Method, string rawFileNameWithoutExtension, List<MethodNameInfo> methodNameInfos)
         {
             string blankMethodWithoutExtension = Path.GetFileNameWithoutExtension(blankMethod);
             string ms2MethodWithoutExtension = Path.GetFileNameWithoutExtension(ms2Method);
             string methodFileName = string.Empty;
 
             string filePathAndName = Path.Combine(filePath, blankMethodWithoutExtension);
-            if (blockInfos == null)
+            if (methodNameInfos == null)
             {
                 return filePathAndName;
             }
 
             // A missing "0" entry falls back to the blank method, as with no format list.
-            string formatString = blockInfos.FirstOrDefault(x => x.Name.Equals("0"))?.Format ?? "{blankmethod}";
+            string formatString = methodNameInfos.FirstOrDefault(x => x.Name.Equals("0"))?.Format ?? "{blankmethod}";
             // The "0" format is built even when a type entry later replaces it, so its
             // "{idstring}" tokens still advance the counter.
             string[] blankOperation = OperationParser(formatString);
@@ -45,11 +45,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 ms2MethodWithoutExtension, rawFileNameWithoutExtension, blankOperation);
             filePathAndName = Path.Combine(filePath, methodFileName);
 
-            foreach (MethodNameInfo uniqueInfo in blockInfos)
+            foreach (MethodNameInfo methodNameInfo in methodNameInfos)
             {
-                if (uniqueInfo.Name.Equals(sampleType.ToString()))
+                if (methodNameInfo.Name.Equals(sampleType.ToString()))
                 {
-                    string[] operation = OperationParser(uniqueInfo.Format);
+                    string[] operation = OperationParser(methodNameInfo.Format);
                     methodFileName = ConvertPartsToName(blankMethodWithoutExtension,
                         ms2MethodWithoutExtension, rawFileNameWithoutExtension, operation);
                     return Path.Combine(filePath, methodFileName);

@@ -178,7 +178,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             // first rows are the AcquireX ones.
             AddInjectionsToXcalServiceExperiment(experiment, xcalServiceExperiment, myConfig, allMyActions, 
                 supportedFamily, supportedDevice, supportedModel);
-            AddAdocInjectionsToXcalServiceExperiment(experiment, xcalServiceExperiment, supportedDevice, supportedModel);
+            AddAdhocInjectionsToXcalServiceExperiment(experiment, xcalServiceExperiment, supportedDevice, supportedModel);
 
             _logger?.LogInformation("Start SubmissionSettings");
             _logger?.LogInformation($"Priority: {submissionSettings.Priority}");
@@ -216,7 +216,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             AcquireXExperiment experiment,
             AcqXExperiment xcalServiceExperiment,
             ModeInfo myConfig,
-            AllActionDetails allmyActions,
+            AllActionDetails allMyActions,
             string supportedFamily, string supportedDevice, string supportedModel)
         {
             var experimentPath = xcalServiceExperiment.ExperimentPath;
@@ -227,11 +227,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             // therefore restart for each group. Rows with the same group must be contiguous, or a
             // group restarts part way through.
             var block = 0;
-            var idSampleProvider = new AcqXBlockProvider(block);
-            IAcqXSampleIdProvider blankNameProvider = new AcqXSampleIdProvider();
+            var blockProvider = new AcqXBlockProvider(block);
+            IAcqXSampleIdProvider sampleIdProvider = new AcqXSampleIdProvider();
             var appendProvider = new AcqXAppendProvider();
             var massListNameProvider = new AcqXMassListNameProvider();
-            var postActionNameProvider = new AcqXActionsProvider();
+            var actionsProvider = new AcqXActionsProvider();
 
             _logger.LogInformation("Adding Template Injection");
             // Only sample types ordered above Unknown are taken; Unknown itself and lower values
@@ -242,11 +242,11 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 if (string.Compare(injection.GroupId, groupId, StringComparison.OrdinalIgnoreCase) != 0)
                 {
                     block = 0;
-                    idSampleProvider = new AcqXBlockProvider(block);
-                    blankNameProvider = new AcqXSampleIdProvider();
+                    blockProvider = new AcqXBlockProvider(block);
+                    sampleIdProvider = new AcqXSampleIdProvider();
                     appendProvider = new AcqXAppendProvider();
                     massListNameProvider = new AcqXMassListNameProvider();
-                    postActionNameProvider = new AcqXActionsProvider();
+                    actionsProvider = new AcqXActionsProvider();
                     groupId = injection.GroupId;
                 }
 
@@ -321,8 +321,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
 
                 // The block id has to be computed first, because the sample id and the append flag
                 // are both derived from it.
-                block = idSampleProvider.GetId(injection.SampleType, injection.Matrix, myConfig.Block);
-                xcalServiceInjection.SampleId = blankNameProvider.GetIdName(block, injection.SampleType, myConfig.SampleId);
+                block = blockProvider.GetId(injection.SampleType, injection.Matrix, myConfig.Block);
+                xcalServiceInjection.SampleId = sampleIdProvider.GetIdName(block, injection.SampleType, myConfig.SampleId);
 
                 // set append 
                 xcalServiceInjection.IsAppend = appendProvider.IsAppend(block, injection.SampleType, myConfig.Append);
@@ -344,8 +344,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 xcalServiceInjection.BlockId = block;
                 // The pre and post action names are chosen from the mode's action rules by sample
                 // type and matrix. SetPostActionDetails depends on PostAction already being set.
-                xcalServiceInjection.PreAction = postActionNameProvider.GetPreActionName(injection.SampleType, injection.Matrix, myConfig.Actions);
-                xcalServiceInjection.PostAction = postActionNameProvider.GetPostActionName(injection.SampleType, injection.Matrix, myConfig.Actions);
+                xcalServiceInjection.PreAction = actionsProvider.GetPreActionName(injection.SampleType, injection.Matrix, myConfig.Actions);
+                xcalServiceInjection.PostAction = actionsProvider.GetPostActionName(injection.SampleType, injection.Matrix, myConfig.Actions);
 
                 if (xcalServiceInjection.InjExtData == null)
                 {
@@ -355,7 +355,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 xcalServiceInjection.InjExtData.Comment = injection.Comment;
 
                 // set the details of the post action here
-                SetPostActionDetails(xcalServiceInjection, groupParameters, postActionNameProvider, allmyActions);
+                SetPostActionDetails(xcalServiceInjection, groupParameters, actionsProvider, allMyActions);
 
                 _logger?.LogInformation("Adding Injection " + xcalServiceInjection.InjectionName + " Group " + xcalServiceInjection.GroupId + " ");
 
@@ -423,7 +423,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             }
         }
 
-        private void AddAdocInjectionsToXcalServiceExperiment(
+        private void AddAdhocInjectionsToXcalServiceExperiment(
             AcquireXExperiment experiment,
             AcqXExperiment xcalServiceExperiment,
             string supportedDevice, string supportedModel)
@@ -713,7 +713,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             var sharedTemplatesDirInfo = new DirectoryInfo(sharedFolderPath);
 
             var allExperimentTemplateInfos = new List<string>();
-            var allModeInfosExpando = new List<string>();
+            var allSharedTemplateInfos = new List<string>();
 
             // File.Exists returns false for folders, so this branch is taken whenever these paths
             // are not files. The folders are then resolved relative to the assembly's directory.
@@ -735,17 +735,17 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                         );
                     
                     sharedTemplatesDirInfo = new DirectoryInfo(Path.Combine(path, sharedFolderPath));
-                    allModeInfosExpando = GetTemplateData(sharedTemplatesDirInfo.GetFiles("*.json"), null);
+                    allSharedTemplateInfos = GetTemplateData(sharedTemplatesDirInfo.GetFiles("*.json"), null);
                 }
             }
 
-            return Tuple.Create(allExperimentTemplateInfos.ToArray(), allModeInfosExpando.ToArray());
+            return Tuple.Create(allExperimentTemplateInfos.ToArray(), allSharedTemplateInfos.ToArray());
         }
 
         private List<string> GetTemplateData(FileInfo[] templateFiles, List<string> configuredModes = null)
         {
-            var dynamicConcepts = new List<string>();
-            var serializedJson = new List<dynamic>();
+            var serializedTemplates = new List<string>();
+            var dynamicTemplates = new List<dynamic>();
 
             foreach (var templateFile in templateFiles)
             {
@@ -765,8 +765,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                             // makes ToString throw, which is caught and reported the same way.
                             var serializedTemplate = JsonConvert.DeserializeObject(json).ToString();
 
-                            dynamicConcepts.Add(serializedTemplate);
-                            serializedJson.Add(dynamicJson);
+                            serializedTemplates.Add(serializedTemplate);
+                            dynamicTemplates.Add(dynamicJson);
                         }
                         catch (Exception e)
                         {
@@ -781,10 +781,10 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             // mode info stays unchanged.
             if (configuredModes == null)
             {
-                return dynamicConcepts;
+                return serializedTemplates;
             }
 
-            return GetConfiguredConcepts(configuredModes, serializedJson);
+            return GetConfiguredConcepts(configuredModes, dynamicTemplates);
         }
 
         private List<string> GetCurrentStudyExperimentTypes(DirectoryInfo folderPath, string workflowTemplateName, string currentStudyName)

@@ -103,8 +103,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 {
                     if (operation.Equals("GetName"))
                     {
-                        string value = GetName("");
-                        return value;
+                        return GetName("");
                     }
                     if (operation.Equals("GetNextName"))
                     {
@@ -121,8 +120,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 {
                     if (idCondition.Equals("SampleId"))
                     {
-                        string value = GetName(sampleId);
-                        return value;
+                        return GetName(sampleId);
                     }
                 }
                 else if (operation.Equals("GetNextName"))
@@ -145,9 +143,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 listNumber = GetSampleIdCount(sampleId);
             }
             
-            string xmlName = string.Format(CombinedListName, listNumber);
-
-            return xmlName;
+            return string.Format(CombinedListName, listNumber);
         }
 
         /// <summary>
@@ -157,9 +153,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         {
             int listNumber = GetSampleIdCount(sampleId);
 
-            string xmlName = string.Format(CombinedListName, ++listNumber);
-
-            return xmlName;
+            return string.Format(CombinedListName, ++listNumber);
         }
     }
 }

@@ -29,9 +29,8 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                     {
                         string clonedFileName = "steroid.meth";
                         string clonableFileName = Path.GetFileName(methPath);
-                        string fileDirectory = simSourceLocation;
-                        ms2MethodPath = Path.Combine(fileDirectory, clonedFileName);
-                        if (clonableFileName != null) methPath = Path.Combine(fileDirectory, clonableFileName);
+                        ms2MethodPath = Path.Combine(simSourceLocation, clonedFileName);
+                        if (clonableFileName != null) methPath = Path.Combine(simSourceLocation, clonableFileName);
                     }
 
                     // This overwrites any existing target, and no exception is caught here.

@@ -58,8 +58,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 // An audit entry is written only when the copy is really present on disk.
                 if (File.Exists(destFullPath))
                 {
-                    FileTrackingStatus fileTrackingStatus = FileTrackingStatus.Copied;
-                    _auditTrailManager.LogFileTrackingAndCommit(destFullPath, fileTrackingStatus, "");
+                    _auditTrailManager.LogFileTrackingAndCommit(destFullPath, FileTrackingStatus.Copied, "");
                 }
             }
             catch (Exception e)

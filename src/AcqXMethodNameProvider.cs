@@ -105,8 +105,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         {
             string[] splitChar = { "_" };
             // Empty segments are dropped, so "a__b" rejoins as "a_b".
-            var splitString = operationString.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
-            return splitString;
+            return operationString.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
         }
     }
 }

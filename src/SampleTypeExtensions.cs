@@ -14,15 +14,15 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
         {
             switch (sampleType)
             {
-                case (int)SampleType.Blank:
+                case SampleType.Blank:
                     return isMatrix == true ? SampleTypeMatrixBlank : SampleTypeBlank;
-                case (int)SampleType.ID:
+                case SampleType.ID:
                     return nameof(SampleType.ID);
-                case (int)SampleType.QC:
+                case SampleType.QC:
                     return SampleTypeQc;
-                case (int)SampleType.Wash:
+                case SampleType.Wash:
                     return SampleTypeWash;
-                case (int)SampleType.Unknown:
+                case SampleType.Unknown:
                     return nameof(SampleType.Unknown);
                 default:
                     return nameof(SampleType.Unknown);
@@ -39,17 +39,17 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
             {
                 case SampleTypeMatrixBlank:
                 case SampleTypeBlank:
-                    return (int)SampleType.Blank;
+                    return SampleType.Blank;
                 case SampleTypeQc:
-                    return (int)SampleType.QC;
+                    return SampleType.QC;
                 case nameof(SampleType.ID):
-                    return (int)SampleType.ID;
+                    return SampleType.ID;
                 case SampleTypeWash:
-                    return (int)SampleType.Wash;
+                    return SampleType.Wash;
                 case nameof(SampleType.Unknown):
-                    return (int)SampleType.Unknown;
+                    return SampleType.Unknown;
                 default:
-                    return (int)SampleType.Blank;
+                    return SampleType.Blank;
             }
         }
     }

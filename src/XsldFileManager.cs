@@ -863,7 +863,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                     // first matching file is used.
                     if (mode.Equals((concept as JToken)?.SelectToken("modeInfo.name")?.ToString()))
                     {
-                        gridConfig.Add(serializedConcept.ToString());
+                        gridConfig.Add(serializedConcept);
 
                         foreach (var conceptItem in concept)
                         {

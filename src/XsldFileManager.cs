@@ -282,7 +282,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                 {
                     Type = sampleTypeName,
                     RawFileNameWithoutExtension = rawFileName,
-                    RawFileNameWithExtension = rawFileName + ".raw",
+                    RawFileNameWithExtension = rawFileName + XcaliburFileExtension.RawFileNameExt,
                     ExperimentName = experiment.ExperimentName,
                     ExperimentPath = experimentPath,
                     VialPosition = injection.VialPosition,
@@ -461,7 +461,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                             {
                                 Type = sampleTypeName,
                                 RawFileNameWithoutExtension = rawFileName,
-                                RawFileNameWithExtension = rawFileName + ".raw",
+                                RawFileNameWithExtension = rawFileName + XcaliburFileExtension.RawFileNameExt,
                                 ExperimentName = experiment.ExperimentName,
                                 ExperimentPath = experimentPath,
                                 VialPosition = injection.VialPosition,
@@ -685,7 +685,7 @@ namespace BrimerelFisher.Xcalibur.Service.ImplAcquireX
                                 injection.RawFileNameWithoutExtension,
                                 methodNameInfos);
 
-                            var methodFileNameWithExtension = fullPathNameWithoutExtension + ".meth";
+                            var methodFileNameWithExtension = fullPathNameWithoutExtension + XcaliburFileExtension.InstrumentMethodExt;
                             injection.FullPathToInstrumentMethodFilenameWithoutExtension = fullPathNameWithoutExtension;
                             injection.FullPathToInstrumentMethodFilenameWithExtension = methodFileNameWithExtension;
                         }
